@@ -229,7 +229,7 @@ namespace ObleRio.JsonCsvAlet
             if (s == "false") return new JBool(false);
             if (s == "null") return JNull.Instance;
             // rəqəm kimi qəbul et (baş sıfır — məs. telefon kodu — istisna)
-            if (!(s.Length > 1 && s[0] == '0' && char.IsDigit(s[1])) &&
+            if (!(s.Length > 1 && s[0] == '0' && char.IsDigit(s[1])) && JNum.IsJson(s) &&
                 double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out double d))
                 return new JNum(s, d);
             return new JStr(s);
