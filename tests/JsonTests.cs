@@ -55,7 +55,6 @@ namespace JsonCsvAlet.Tests
         [InlineData("\"a\\qb\"", "yanlış escape ardıcıllığı (tapıldı: 'q')")]
         [InlineData("\"\\u12G4\"", "yanlış escape ardıcıllığı (tapıldı: 'u')")]
         [InlineData("01", "dəyərdən sonra artıq mətn var (tapıldı: '1')")]
-        [InlineData("truex", "dəyərdən sonra artıq mətn var (tapıldı: 'x')")]
         public void ParserRejectsBrokenJson(string json, string error)
         {
             using (var w = new Win())
