@@ -86,9 +86,9 @@ namespace JsonCsvAlet.Tests
                 Assert.Equal("[\r\n  {\r\n    \"ad\": \"Günəş, \\\"MMC\\\"\",\r\n    \"kod\": \"012\",\r\n    \"aktiv\": true,\r\n" +
                     "    \"qeyd\": null,\r\n    \"say\": 2.5\r\n  }\r\n]", w.Click("CSV → JSON"));
                 Assert.Equal("1 sətir CSV → JSON massivinə çevrildi (',' ayırıcı).", w.Form.Status);
-                w.In = "x;y;z\n1,5;(5);-3e2\n";
+                w.In = "x;y;z;p;n\n1,5;(5);-3e2;+7;NaN\n";
                 string json = w.Click("CSV → JSON");
-                Assert.Contains("\"x\": \"1,5\",\r\n    \"y\": \"(5)\",\r\n    \"z\": -3e2", json);
+                Assert.Contains("\"x\": \"1,5\",\r\n    \"y\": \"(5)\",\r\n    \"z\": -3e2,\r\n    \"p\": \"+7\",\r\n    \"n\": \"NaN\"", json);
                 w.In = json;
                 Assert.StartsWith("✓", w.Click("Doğrula"));
                 w.In = "";
