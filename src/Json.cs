@@ -160,8 +160,7 @@ namespace ObleRio.JsonCsvAlet
             if (!m.Success) throw Err("dəyər gözlənilirdi");
             _i += m.Length;
             // Only an exponent out of double's range fails here; the text itself stays exact.
-            double d;
-            if (!double.TryParse(m.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) d = c == '-' ? double.NegativeInfinity : double.PositiveInfinity;
+            if (!double.TryParse(m.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) d = c == '-' ? double.NegativeInfinity : double.PositiveInfinity;
             return new JNum(m.Value, d);
         }
 
@@ -208,11 +207,11 @@ namespace ObleRio.JsonCsvAlet
                 if (c < ' ') throw Err("dırnaq içində idarəedici simvol ola bilməz");
                 _i++;
                 if (c != '\\') { sb.Append(c); continue; }
-                int k = _i < _s.Length ? JStr.Letters.IndexOf(_s[_i]) : -1, u;
+                int k = _i < _s.Length ? JStr.Letters.IndexOf(_s[_i]) : -1;
                 if (k >= 0) { sb.Append(JStr.Escaped[k]); _i++; }
                 else if (_i < _s.Length && _s[_i] == '/') { sb.Append('/'); _i++; }
                 else if (_i + 5 <= _s.Length && _s[_i] == 'u' &&
-                    int.TryParse(_s.Substring(_i + 1, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out u)) { sb.Append((char)u); _i += 5; }
+                    int.TryParse(_s.Substring(_i + 1, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out int u)) { sb.Append((char)u); _i += 5; }
                 else throw Err("yanlış escape ardıcıllığı");
             }
         }
